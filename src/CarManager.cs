@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class CarManager : MonoBehaviour
+{
+	public Vehicle car;
+	public Vehicle bus;
+	private PathfindingControl _pathControl;
+	private BuildManager _buildMananger;
+	
+	void Start()
+	{
+		_pathControl   = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
+		_buildMananger = GameObject.FindWithTag("GameController").GetComponent<BuildManager>();
+				
+		SsxActivity.addListener("timerEventHourChange", hourEventHandler);
+	}
+	
+	private void hourEventHandler(SsxEvent ev)
+	{
+		if (TimerManager.hour == 10 && _buildMananger.buildStoreCompleted >= 10) {
+			VehicleWays way = _buildMananger.busWay;
+			PathfindingGrid thisVehicleStart = _pathControl.getNodeGrid((int)way.ways[0].start.x, (int)way.ways[0].start.y);
+			
+			Vehicle put = Instantiate(bus, thisVehicleStart.thisTransform.position, Quaternion.identity) as Vehicle;
+			put.vehicleWay = way;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class InfoManager : MonoBehaviour {
+
+	public int[] globalMonthByMonthMoney = new int[12];
+	
+	// Use this for initialization
+	void Awake () 
+	{	
+	}
+	
+	public void saveMonthInfo(CylerexEvent e)
+	{
+		int currentMonth = TimerManager.month - 1;
+		if(currentMonth < 1) currentMonth = 12;
+		
+		globalMonthByMonthMoney[currentMonth-1] = MainGame.globalMoney;
+		
+	}
+}
