@@ -12,10 +12,10 @@ public class CarManager : MonoBehaviour
 		_pathControl   = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
 		_buildMananger = GameObject.FindWithTag("GameController").GetComponent<BuildManager>();
 				
-		SsxActivity.addListener("timerEventHourChange", hourEventHandler);
+		CylerexActivity.addListener("timerEventHourChange", hourEventHandler);
 	}
 	
-	private void hourEventHandler(SsxEvent ev)
+	private void hourEventHandler(CylerexEvent ev)
 	{
 		if (TimerManager.hour == 10 && _buildMananger.buildStoreCompleted >= 10) {
 			VehicleWays way = _buildMananger.busWay;

@@ -28,8 +28,8 @@ public class EventManager : MonoBehaviour
 		_userInterface = GetComponent<UserInterface>();
 		_pathControl   = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
 
-		SsxActivity.addListener("timerEventHourChange", hourEventHandler);
-		SsxActivity.addListener("timerEventDayChange", dayEventHandler);
+		CylerexActivity.addListener("timerEventHourChange", hourEventHandler);
+		CylerexActivity.addListener("timerEventDayChange", dayEventHandler);
 	}
 	
 	void Start()
@@ -38,7 +38,7 @@ public class EventManager : MonoBehaviour
 	}
 	
 	
-	private void hourEventHandler(SsxEvent ev)
+	private void hourEventHandler(CylerexEvent ev)
 	{
 		if (thisDayHaveEvent) {
 			if (TimerManager.hour == hourToEvent) {
@@ -147,7 +147,7 @@ public class EventManager : MonoBehaviour
 	}
 	
 	
-	private void dayEventHandler(SsxEvent ev)
+	private void dayEventHandler(CylerexEvent ev)
 	{
 		if (_buildManager.builds.Count >= 2) {
 			if (waitForSetDay) {

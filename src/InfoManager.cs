@@ -7,6 +7,7 @@ public class InfoManager : MonoBehaviour {
 	// Use this for initialization
 	void Awake () 
 	{	
+		CylerexActivity.addListener("timerEventMonthChange", new CylerexActivity.EventHandler(saveMonthInfo));
 	}
 	
 	public void saveMonthInfo(CylerexEvent e)

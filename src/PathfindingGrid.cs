@@ -9,7 +9,7 @@ public class PathfindingGrid : MonoBehaviour {
 	public int x;
 	public int y;
 	public enum gridType{
-		buidingArea,road,sidewalk
+		buidingArea,road,sidewalk,nothing
 	}
 	public gridType type;
 	public gridType type2;

@@ -31,6 +31,7 @@ public class Person : MonoBehaviour {
 
 	void Awake(){
 		_pathControl = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
+		_buildManager = GameObject.FindWithTag("GameController").GetComponent<BuildManager>();
 		anim = animation;
 		if(haveAnimation){
 			anim.Play("idle");
