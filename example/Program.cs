@@ -32,6 +32,7 @@ public static class Levels
 {
 	public const int Width = 24, GridLayer = 8, BuildLayer = 9, VehicleLayer = 10;
 	public static readonly Vector3 CameraPosition = new Vector3(23f, 20f, 6f);
+	public static GameManager.InputStyleType inputType = GameManager.InputStyleType.desktop;
 
 	public static void Register()
 	{
@@ -136,7 +137,7 @@ public static class Levels
 		control.layerToWalk = 1 << GridLayer;
 
 		GameObject game = new GameObject("GameController") { tag = "GameController" };
-		game.AddComponent<GameManager>();
+		game.AddComponent<GameManager>().inputType = inputType;
 		SaveManager save = game.AddComponent<SaveManager>();
 		BuildManager builds = game.AddComponent<BuildManager>();
 		ConstructManager construct = game.AddComponent<ConstructManager>();

@@ -25,6 +25,18 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 		public static void Destroy(Object obj) { if (obj != null) Engine.toDestroy.Add(obj); }
+
+		public static T[] FindObjectsOfType<T>() where T : Component
+		{
+			List<T> found = new List<T>();
+			foreach (GameObject g in Engine.objects) if (!g.destroyed) foreach (Component c in g.components) if (c is T t && !c.destroyed) found.Add(t);
+			return found.ToArray();
+		}
+		public static T FindObjectOfType<T>() where T : Component
+		{
+			T[] found = FindObjectsOfType<T>();
+			return found.Length > 0 ? found[0] : null;
+		}
 	}
 
 	public sealed class GameObject : Object
