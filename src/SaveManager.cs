@@ -119,8 +119,7 @@ public class SaveStatement{
 		public int id;
 		public string timeToEnd;
 		/// <summary>
-		/// For an in-progress research, the seconds already elapsed, rounded. Load negates it into
-		/// timeStarted.
+		/// For an in-progress research, the seconds already elapsed, rounded.
 		/// </summary>
 		public int timeToStart;
 		public int status;
@@ -304,10 +303,10 @@ public class SaveManager : MonoBehaviour {
 							if(saveData.researches[r].status == 0){
 								// Worked example: a 100-second research saved 40 seconds in has
 								// timeToEnd "60" and timeToStart 40. It resumes here with
-								// timeToComplete 60 and timeStarted -40 before
-								// startResearchInitial is called.
+								// timeToComplete 60 counted from now, so that a later save
+								// counts its remaining time from here too.
 								tRsh.timeToComplete = Mathf.RoundToInt(System.Convert.ToSingle(saveData.researches[r].timeToEnd));
-								tRsh.timeStarted = saveData.researches[r].timeToStart * -1f;
+								tRsh.timeStarted = Time.time;
 								_researchManager.startResearchInitial(tRsh);
 							}else{
 								// Finished research goes straight into the researches list without

@@ -2,8 +2,6 @@ public static class TimerManager
 {
 	public static float secondEquivalenceHour = 10f;
 	
-	private static int[] daysInMonth = {31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31};
-	
 	public static int day = 1;
 	public static int weekday = 1;
 	public static int month = 1;
@@ -70,8 +68,9 @@ public static class TimerManager
 		setTime(MainGame.morningHour, 1, 1, 1, 1);
 	}
 	
+	// The game's months have 30 days each.
 	public static int endMonth()
 	{
-		return daysInMonth[month - 1];
+		return 30;
 	}
 }

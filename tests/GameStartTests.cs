@@ -46,7 +46,7 @@ public class GameStartTests : GameTest
 		Until(MainGame.morningHour);
 		Assert.False(light.enabled);
 
-		TimerManager.setTime(23, 31, 3, 1, 1);
+		TimerManager.setTime(23, 30, 3, 1, 1);
 		MainGame.globalMoney = 4321;
 		Hours(1);
 		Assert.Equal(2, TimerManager.month);

@@ -70,7 +70,7 @@ public class ManagementTests : GameTest
 		Research.contractLending();
 		Assert.Equal(6500 + 5000, MainGame.globalMoney);
 		Assert.Equal(3000, Builds.creditsBank);
-		Assert.Equal(new[] { 31, 1 }, new[] { Research.lendingDayPay, Research.lendingMonthPay });
+		Assert.Equal(new[] { 1, 2 }, new[] { Research.lendingDayPay, Research.lendingMonthPay });
 		TimerManager.setTime(23, 30, 2, 1, 1);
 		Hours(1);
 		Assert.Equal(6500 + 5000 - 5250, MainGame.globalMoney);

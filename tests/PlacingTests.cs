@@ -21,4 +21,38 @@ public class PlacingTests : GameTest
 		Assert.Contains("Bakery is ready to open.", Shown);
 		Assert.Null(Place(Construct.stores[1], 4, 0));
 	}
+
+	[Fact]
+	public void ThePreviewTurnsToTheSidewalkMarksWhereItCannotStandAndCanBeCancelledOrTouched()
+	{
+		Load(2);
+		Construct.buildData = Construct.stores[0];
+		Manager.playerStatus = GameManager.PlayerStatusType.build_select;
+		Input.mousePosition = Levels.ScreenOf(5, 5);
+		Engine.Frame();
+		Assert.Equal(new Vector3(22f, 0.41f, 6f), Construct.gridControlDoor.position); // its first frame looks at the screen's centre
+		Engine.Frame();
+		Transform door = Construct.gridControlDoor;
+		Assert.Equal(new Vector3(10f, 0.41f, 10f), door.position);
+		Assert.Equal("gridDoor", door.renderer.sharedMaterial.name);
+		Assert.Equal(90f, door.rotation.eulerAngles.y, 1);
+		Input.mousePosition = Levels.ScreenOf(5, 3);
+		Engine.Frame();
+		Assert.Equal("gridDeny", Construct.gridControlDoor.renderer.sharedMaterial.name);
+		Construct.stopConstruct();
+		Assert.Equal(GameManager.PlayerStatusType.idle, Manager.playerStatus);
+		Click(Levels.ScreenOf(5, 5));
+		Assert.Empty(Builds.builds);
+
+		Levels.inputType = GameManager.InputStyleType.mobile;
+		Fresh();
+		Load(2);
+		Construct.buildData = Construct.stores[0];
+		Manager.playerStatus = GameManager.PlayerStatusType.build_select;
+		Click(Levels.ScreenOf(5, 5));
+		Engine.Frame();
+		Assert.Empty(Builds.builds);
+		Construct.constructByTouch();
+		Assert.Single(Builds.builds);
+	}
 }
