@@ -85,6 +85,8 @@ public class GameStartTests : GameTest
 		Load(2);
 		Build bakery = Place(Construct.stores[0], 5, 1);
 		Hours(3);
+		bakery.set(20, 0, 0, 0, 1, 100, 0, 0, 0, 0);
+		bakery.callRestock();
 		Research.getSomeValue(0);
 		Manager.saveCall();
 		Engine.Frame();
@@ -104,6 +106,9 @@ public class GameStartTests : GameTest
 		PathfindingControl grid = Object.FindObjectOfType<PathfindingControl>();
 		Assert.False(grid.getNodeGrid(4, 0).walkable);
 		Assert.Same(restored, grid.getNodeGrid(5, 2).buildReference);
+		Assert.Equal(20, restored.stock);
+		Hours(4);
+		Assert.Equal(60, restored.stock); // the restock resumed
 	}
 
 	[Fact]
