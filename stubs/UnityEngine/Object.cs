@@ -47,7 +47,6 @@ namespace UnityEngine
 		internal List<Component> components = new List<Component>();
 		internal bool prefab;
 
-		public GameObject() : this("GameObject") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool isPrefab)
 		{
@@ -158,7 +157,6 @@ namespace UnityEngine
 			set { localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
 
-		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public IEnumerable<Transform> children { get { return kids; } }
 
