@@ -50,7 +50,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			frameCount++;
-			Time.time = (float)(Time.elapsed += Time.deltaTime);
+			Time.elapsed += Time.deltaTime;
 			Input.BeginFrame();
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (!mb.destroyed && mb.awoken && !mb.started && mb.enabled) { mb.started = true; Call(mb, "Start"); }
@@ -73,7 +73,7 @@ namespace UnityEngine
 			foreach (GameObject g in objects.ToArray()) DestroyNow(g);
 			objects.Clear(); behaviours.Clear(); colliders.Clear(); routines.Clear(); toDestroy.Clear(); errors.Clear();
 			pendingLevel = null; loadedLevel = -1; frameCount = 0;
-			Time.elapsed = 0; Time.time = 0;
+			Time.elapsed = 0;
 			Input.Reset();
 			GUI.Reset();
 		}
@@ -330,7 +330,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static double elapsed;
-		public static float time { get; internal set; }
+		public static float time { get { return (float)elapsed; } }
 		public static float deltaTime = 0.1f;
 	}
 
