@@ -896,6 +896,7 @@ public class Build : MonoBehaviour
 		_isSelling = true;
 		yield return new WaitForSeconds(1.5f);
 		MainGame.globalMoney += (localStock * (productPrice / 2 ) );
+		localStock = 0;
 		_isSelling = false;
 	}
 	
@@ -914,6 +915,7 @@ public class Build : MonoBehaviour
 		if(buildStatus != BuildStatusType.destroing)
 		{
 			selling = true;
+			MainGame.globalMoney += properties.cost + 2000;
 			StartCoroutine("startDestroying");
 		}
 			

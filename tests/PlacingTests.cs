@@ -49,8 +49,10 @@ public class PlacingTests : GameTest
 		Load(2);
 		Construct.buildData = Construct.stores[0];
 		Manager.playerStatus = GameManager.PlayerStatusType.build_select;
-		Click(Levels.ScreenOf(5, 5));
+		Input.touches.Add(new Touch { phase = TouchPhase.Began, position = Levels.ScreenOf(5, 5) });
 		Engine.Frame();
+		Engine.Frame();
+		Assert.Equal(new Vector3(10f, 0.41f, 10f), Construct.gridControlDoor.position);
 		Assert.Empty(Builds.builds);
 		Construct.constructByTouch();
 		Assert.Single(Builds.builds);

@@ -68,6 +68,10 @@ public class StoreTests : GameTest
 		bakery.sellStock();
 		Run(2f);
 		Assert.Equal(money + 60 * 5, MainGame.globalMoney);
+		Assert.Equal(0, bakery.stock);
+		bakery.sellStock();
+		Run(2f);
+		Assert.Equal(money + 60 * 5, MainGame.globalMoney);
 		money = MainGame.globalMoney;
 		bakery.upgradeAttributes(Build.upgradeType.stock);
 		bakery.upgradeAttributes(Build.upgradeType.price);
@@ -95,9 +99,11 @@ public class StoreTests : GameTest
 		Assert.Contains("Bakery was demolished. You got $500", Shown);
 		Assert.True(Object.FindObjectOfType<PathfindingControl>().getNodeGrid(4, 0).walkable);
 		Assert.Equal(1, Builds.buildDestroyed);
+		money = MainGame.globalMoney + bar.vault;
 		bar.destroyBuildSelling();
 		Run(1f);
 		Assert.Empty(Builds.builds);
+		Assert.Equal(money + 3200, MainGame.globalMoney);
 		Assert.Contains("Night Bar was demolished. You got $3200", Shown);
 	}
 }

@@ -30,7 +30,13 @@ namespace UnityEngine
 			clickQueued = true;
 		}
 
-		internal static void BeginFrame() { down = clickQueued; clickQueued = false; }
+		// As in Unity, the mouse follows the first touch while one is down.
+		internal static void BeginFrame()
+		{
+			down = clickQueued;
+			clickQueued = false;
+			if (touches.Count > 0) mousePosition = touches[0].position;
+		}
 		internal static void EndFrame() { down = false; }
 		internal static void Reset()
 		{
