@@ -293,6 +293,12 @@ public class Build : MonoBehaviour
 		}
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("timerEventHourChange", timerEventHourChange);
+		CylerexActivity.removeListener("timerEventMonthChange", timerEventMonthChange);
+	}
+	
 	public void startConstruction(bool playSound)
 	{
 		setConfig();
@@ -1076,7 +1082,13 @@ public class Build : MonoBehaviour
 			_constructManager.in_investigation.Remove(this);
 		
 		if(_constructManager.in_construction.Contains(this))
+		{
 			_constructManager.in_construction.Remove(this);
+			for(int i = 0 ; i < constructoids.Length ; i++)
+			{
+				Destroy(constructoids[i].gameObject);
+			}
+		}
 		
 		if(sideWalk != null)
 			sideWalk.buildReference = null;

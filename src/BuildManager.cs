@@ -53,6 +53,11 @@ public class BuildManager : MonoBehaviour
 		CylerexActivity.addListener("timerEventDayChange", dayEventHandler);
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("timerEventDayChange", dayEventHandler);
+	}
+	
 	private void dayEventHandler(CylerexEvent ev)
 	{
 		if (TimerManager.weekday == 1) {

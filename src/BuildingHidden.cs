@@ -24,6 +24,11 @@ public class BuildingHidden : MonoBehaviour
 		
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("timerEventHourChange",new CylerexActivity.EventHandler(hourEventHandler));
+	}
+	
 	
 	void hourEventHandler(CylerexEvent ev)
 	{

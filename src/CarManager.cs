@@ -15,6 +15,11 @@ public class CarManager : MonoBehaviour
 		CylerexActivity.addListener("timerEventHourChange", hourEventHandler);
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("timerEventHourChange", hourEventHandler);
+	}
+	
 	private void hourEventHandler(CylerexEvent ev)
 	{
 		if (TimerManager.hour == 10 && _buildMananger.buildStoreCompleted >= 10) {

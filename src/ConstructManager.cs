@@ -348,7 +348,7 @@ public class ConstructManager : MonoBehaviour
 		
 		if (!isIAConstruction) MainGame.globalMoney -= buildThis.properties.cost;
 		
-		destroyGridOrientation();
+		if (!isIAConstruction) destroyGridOrientation();
 		buildThis.startConstruction(true);
 		_buildManager.addBuild(buildThis);
 		

@@ -32,6 +32,12 @@ public class EventManager : MonoBehaviour
 		CylerexActivity.addListener("timerEventDayChange", dayEventHandler);
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("timerEventHourChange", hourEventHandler);
+		CylerexActivity.removeListener("timerEventDayChange", dayEventHandler);
+	}
+	
 	void Start()
 	{
 		if (!thisDayHaveEvent && !waitForSetDay && nextDayToEvent == 0) waitForSetDay = true;
@@ -68,7 +74,7 @@ public class EventManager : MonoBehaviour
 						runTriefRun();
 					}
 					
-				} else if (hourToEvent >= 20 && hourToEvent < 22 ) {
+				} else if (hourToEvent >= 20 && hourToEvent < 23 ) {
 					if (putTrouble.vault > 0 && putTrouble.localSecurity < 1) {
 						putTrouble.startTrief();
 						

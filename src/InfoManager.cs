@@ -10,6 +10,11 @@ public class InfoManager : MonoBehaviour {
 		CylerexActivity.addListener("timerEventMonthChange", new CylerexActivity.EventHandler(saveMonthInfo));
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("timerEventMonthChange", new CylerexActivity.EventHandler(saveMonthInfo));
+	}
+	
 	public void saveMonthInfo(CylerexEvent e)
 	{
 		int currentMonth = TimerManager.month - 1;

@@ -128,7 +128,7 @@ public class Npcs : MonoBehaviour {
         var posXY = Vector2.zero;
         var finding = true;
         while (finding) {
-            posXY = _buildManager.peopleWays[UnityEngine.Random.Range(0, _buildManager.peopleWays.Length - 1)];
+            posXY = _buildManager.peopleWays[UnityEngine.Random.Range(0, _buildManager.peopleWays.Length)];
             // Para que eliga un destino mas aleatorio, uso los caminos externos q definie en el buildmanager
             // y les doy una distancia maxima
             if (Vector2.Distance(

@@ -61,7 +61,7 @@ public class Person : MonoBehaviour {
 
 	public void Initialize(Vector3 pos){
 		thisTransform.position = pos;
-		anim.Stop();
+		if(haveAnimation) anim.Stop();
 		enabled = true;
 		itemCloth.renderer.enabled = true;
 	}
@@ -141,7 +141,7 @@ public class Person : MonoBehaviour {
 	void hideMe(){
 		enabled = false;
 		itemCloth.renderer.enabled = false;
-		anim.Stop();
+		if(haveAnimation) anim.Stop();
 		thisTransform.position = BuildManager.stackPosition;
 		if(_buildManager.peopleSelected == this){
 			_buildManager.peopleSelected = null;
@@ -193,7 +193,7 @@ public class Person : MonoBehaviour {
 	void findExit() {
 		moveNextNode = 0;
 		buy = true;
-		Vector2 posXY =  _buildManager.peopleWays[Random.Range(0,_buildManager.peopleWays.Length - 1)];
+		Vector2 posXY =  _buildManager.peopleWays[Random.Range(0,_buildManager.peopleWays.Length)];
 
         settingTarget((int)posXY.x, (int)posXY.y);
 	}
@@ -227,6 +227,8 @@ public class Person : MonoBehaviour {
 		{
 			found = true;
 			moveNextNode = 0;
+		}else{
+			found = false;
 		}
 	}
 

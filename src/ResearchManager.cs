@@ -76,6 +76,12 @@ public class ResearchManager : MonoBehaviour
 		CylerexActivity.addListener("timerEventDayChange", checkDayForLending);
 	}
 	
+	void OnDestroy()
+	{
+		CylerexActivity.removeListener("moneyChange", checkForMoneyMission);
+		CylerexActivity.removeListener("timerEventDayChange", checkDayForLending);
+	}
+	
 	void Start()
 	{
 		checkForBuildConstruct(-1);

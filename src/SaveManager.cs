@@ -366,7 +366,7 @@ public class SaveManager : MonoBehaviour {
 								}
 								// Each saved cell is re-added to the build's occupation and marked
 								// as a building-area obstacle, so pathfinding treats it as taken.
-								for(int gc=0; gc < saveData.builds[i].grids.Length; gc++)
+								for(int gc=0; saveData.builds[i].grids != null && gc < saveData.builds[i].grids.Length; gc++)
 								{
 									PathfindingGrid newGrid = _pathControl.getNodeGrid(saveData.builds[i].grids[gc].x, saveData.builds[i].grids[gc].y);
 									newBuild.gridOcupation.Add(newGrid);
@@ -578,9 +578,9 @@ public class SaveManager : MonoBehaviour {
 			{ 
 				sw.WriteLine( context );
 			}
-			// Cleared only when the write finishes without a UnityException.
 			savingSaveList = false;
-		}catch(UnityException err){
+		}catch(Exception err){
+			savingSaveList = false;
 			Debug.Log("Save error: " + err.Message);
 		}
 		
@@ -628,7 +628,8 @@ public class SaveManager : MonoBehaviour {
 				sw.WriteLine( context );
 			}
 			savingConfig = false;
-		}catch(UnityException err){
+		}catch(Exception err){
+			savingConfig = false;
 			Debug.Log("Save error: " + err.Message);
 		}
 		
@@ -772,12 +773,14 @@ public class SaveManager : MonoBehaviour {
 							saveData.builds[i].grids[gc].y = _buildManager.builds[i].gridOcupation[gc].y;
 						}
 					}					
-					// Without a sidewalk the stored cell stays at 0,0, and load then looks up that
-					// cell.
+					// Without a sidewalk the stored cell is -1,-1, off the grid, so load links none.
 					if(_buildManager.builds[i].sideWalk != null)
 					{
 						saveData.builds[i].sideWalk.x = _buildManager.builds[i].sideWalk.x;
 						saveData.builds[i].sideWalk.y = _buildManager.builds[i].sideWalk.y;
+					}else{
+						saveData.builds[i].sideWalk.x = -1;
+						saveData.builds[i].sideWalk.y = -1;
 					}
 				}
 			}	
@@ -809,7 +812,8 @@ public class SaveManager : MonoBehaviour {
 			saving = false;
 			callSaveList();
 			_userInterface.addChatWarning(MainGame.locale.gameplay.menus.general.game_save, 0);
-		}catch(UnityException err){
+		}catch(Exception err){
+			saving = false;
 			Debug.Log("Save error: " + err.Message);
 		}
 		

@@ -77,6 +77,16 @@ public class GameStartTests : GameTest
 		Assert.Contains("<zM>7000</zM>", File.ReadAllText(Path.Combine(dir, "player1.mn")));
 		save.removeSaveFile("player1");
 		Assert.False(File.Exists(Path.Combine(dir, "player1.mn")));
+
+		// A save that cannot be written lets the next one through.
+		Directory.CreateDirectory(Path.Combine(dir, "player1.mn"));
+		Manager.saveCall();
+		Engine.Frame();
+		Assert.False(save.saving);
+		Directory.Delete(Path.Combine(dir, "player1.mn"));
+		Manager.saveCall();
+		Engine.Frame();
+		Assert.True(File.Exists(Path.Combine(dir, "player1.mn")));
 	}
 
 	[Fact]

@@ -88,6 +88,22 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
+	public void ABuildSavedWithoutCellsLoadsAndSoDoTheBuildsAfterIt()
+	{
+		Load(2);
+		Build bakery = Place(Construct.stores[0], 5, 1);
+		Place(Construct.stores[1], 8, 1);
+		bakery.gridOcupation.Clear();
+		Manager.saveCall();
+		Engine.Frame();
+		Fresh();
+		Load(2);
+		Assert.Equal(2, Builds.builds.Count);
+		Assert.Empty(Builds.builds[0].gridOcupation);
+		Assert.Equal(4, Builds.builds[1].gridOcupation.Count);
+	}
+
+	[Fact]
 	public void FindPathKeepsToItsTypeGoesRoundABlockOrFindsNothing()
 	{
 		Load(2);

@@ -105,5 +105,6 @@ public class StoreTests : GameTest
 		Assert.Empty(Builds.builds);
 		Assert.Equal(money + 3200, MainGame.globalMoney);
 		Assert.Contains("Night Bar was demolished. You got $3200", Shown);
+		Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("constructoid")); // the bar was still being built
 	}
 }

@@ -36,6 +36,20 @@ public class StreetLifeTests : GameTest
 		Run(90f);
 		Assert.False(walker.enabled);
 		Assert.Equal(BuildManager.stackPosition, walker.transform.position);
+
+		// A person made without animation walks and leaves as well.
+		Transform prefab = Controller.GetComponent<PersonsManager>().persons[0];
+		Object.Destroy(prefab.animation);
+		prefab.GetComponent<Person>().haveAnimation = false;
+		Run(100f);
+		Assert.Contains(Object.FindObjectsOfType<Person>(), p => p.animation == null && !p.enabled);
+
+		// One sent where no way leads stops where it stands.
+		Person stuck = Object.FindObjectsOfType<Person>().First(p => p.enabled && !Builds.clients.Contains(p));
+		stuck.settingTarget(5, 3);
+		Vector3 at = stuck.transform.position;
+		Run(1f);
+		Assert.Equal(at, stuck.transform.position);
 	}
 
 	[Fact]
