@@ -1013,7 +1013,7 @@ public class Build : MonoBehaviour
 			break;
 			
 			case upgradeType.security:
-				if(!_upgradingSecurity && securityLevel < (3))
+				if(!_upgradingSecurity && securityLevel < 3)
 				{
 					_upgradingSecurity = true;
 					MainGame.globalMoney -= 1000 * (securityLevel + 1);

@@ -39,8 +39,8 @@ public class CameraControl : MonoBehaviour
 				
 				float spaceToController = 3f;				
 				
-				workingMousePos.x = Mathf.Clamp(workingMousePos.x, 0f, (float)Screen.width);
-				workingMousePos.y = Mathf.Clamp(workingMousePos.y, 0f, (float)Screen.height);
+				workingMousePos.x = Mathf.Clamp(workingMousePos.x, 0f, Screen.width);
+				workingMousePos.y = Mathf.Clamp(workingMousePos.y, 0f, Screen.height);
 				
 				if (workingMousePos.x == 0 && workingMousePos.y == 0)
 			    {

@@ -38,7 +38,7 @@ public class GameManager : MonoBehaviour
 	
 	void Awake()
 	{
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 		MainGame.loadLanguages();
 		StartCoroutine("Cron");

@@ -213,7 +213,7 @@ public class ResearchManager : MonoBehaviour
 	{
 		if(lendingCollected && TimerManager.day == lendingDayPay && TimerManager.month == lendingMonthPay)
 		{
-			int finalReward = Mathf.RoundToInt((float)lendingValue + (float)lendingValue * 0.05f);
+			int finalReward = Mathf.RoundToInt(lendingValue + lendingValue * 0.05f);
 			MainGame.globalMoney -= finalReward;
 			
 			_userInterface.addChatWarning(MainGame.locale.gameplay.general.chats[19]+finalReward, 3);

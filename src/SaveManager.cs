@@ -197,7 +197,7 @@ public class SaveManager : MonoBehaviour {
 		_eventManager = gameObject.GetComponent<EventManager>();
 		_researchManager = gameObject.GetComponent<ResearchManager>();
 		_userInterface = gameObject.GetComponent<UserInterface>();
-		_pathControl = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>() as PathfindingControl;
+		_pathControl = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
 		_pathControl.setConfig();	
 			
 		profile = MainGame.profileSave;
@@ -696,11 +696,10 @@ public class SaveManager : MonoBehaviour {
 				int rCount = 0;
 				for(int r=0; r < _researchManager.progress.Count; r++)
 				{
-					float timeNeed = 0;
 					// Remaining time is timeToComplete minus the seconds since timeStarted on
 					// Time.time. timeToStart keeps the elapsed part, so the two add back to
 					// timeToComplete.
-					timeNeed = (_researchManager.progress[r].timeToComplete * 1) - (Time.time - _researchManager.progress[r].timeStarted);
+					float timeNeed = _researchManager.progress[r].timeToComplete - (Time.time - _researchManager.progress[r].timeStarted);
 					saveData.researches[rCount].id = _researchManager.progress[r].id;
 					saveData.researches[rCount].timeToStart = Mathf.RoundToInt(_researchManager.progress[r].timeToComplete - timeNeed);
 					saveData.researches[rCount].timeToEnd = timeNeed.ToString();
