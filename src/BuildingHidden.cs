@@ -54,8 +54,8 @@ public class BuildingHidden : MonoBehaviour
 		
 		for(int i = 0 ; i < hide.Length ; i++)
 		{
-			Renderer[] showChilds = hide[i].GetComponentsInChildren<Renderer>();
-			foreach(Renderer child in showChilds)
+			Renderer[] hideChilds = hide[i].GetComponentsInChildren<Renderer>();
+			foreach(Renderer child in hideChilds)
 			{
 				child.enabled = false;
 			}

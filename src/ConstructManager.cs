@@ -195,14 +195,14 @@ public class ConstructManager : MonoBehaviour
 							}
 							
 							Vector3 gridPos      = new Vector3(((gridItemGrid.transform.position.x) + (orientateGridX*2)), gridY, ((gridItemGrid.transform.position.z) + (orientateGridY*2)));
-							PathfindingGrid posx  = _pathControl.getNodeT(gridPos);
+							PathfindingGrid cell  = _pathControl.getNodeT(gridPos);
 							
-							if (posx == null) {
+							if (cell == null) {
 								gridOrientation[control].renderer.enabled = false;
 								
 								allowToConstruct = false;
 							} else {
-								if (posx.type != PathfindingGrid.gridType.nothing || !posx.walkable) {
+								if (cell.type != PathfindingGrid.gridType.nothing || !cell.walkable) {
 									gridOrientation[control].renderer.sharedMaterial = gridDeny;
 									allowToConstruct = false;
 								} else if (x == doorOrientation && y == 0) {
@@ -278,9 +278,9 @@ public class ConstructManager : MonoBehaviour
 		}
 	}
 	
-	private void getBestOrientation(int posX, int poxY, int orientationX, int orientationY)
+	private void getBestOrientation(int posX, int posY, int orientationX, int orientationY)
 	{
-		PathfindingGrid check = _pathControl.getNodeGrid(posX + orientationX, poxY + orientationY);
+		PathfindingGrid check = _pathControl.getNodeGrid(posX + orientationX, posY + orientationY);
 		if (check != null && check.type == PathfindingGrid.gridType.sidewalk && check.walkable) {
 			lastOrientationX = orientationX;
 			lastOrientationY = orientationY;
@@ -334,14 +334,14 @@ public class ConstructManager : MonoBehaviour
 			}
 		} else {
 			for(int add=0;add<gridOrientation.Count;add++) {
-				PathfindingGrid posx  = _pathControl.getNode(gridOrientation[add].transform.position);								
+				PathfindingGrid cell  = _pathControl.getNode(gridOrientation[add].transform.position);								
 				
-				if (posx.type == PathfindingGrid.gridType.nothing) {
-					_pathControl.setObstacle(posx.x, posx.y, PathfindingGrid.gridType.buidingArea);
-					buildThis.gridOcupation.Add(posx);
-				} else if (posx.type == PathfindingGrid.gridType.sidewalk) {
-					posx.buildReference = buildThis;
-					buildThis.sideWalk = posx;
+				if (cell.type == PathfindingGrid.gridType.nothing) {
+					_pathControl.setObstacle(cell.x, cell.y, PathfindingGrid.gridType.buidingArea);
+					buildThis.gridOcupation.Add(cell);
+				} else if (cell.type == PathfindingGrid.gridType.sidewalk) {
+					cell.buildReference = buildThis;
+					buildThis.sideWalk = cell;
 				}
 			}
 		}

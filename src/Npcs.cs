@@ -11,7 +11,7 @@ public class Npcs : MonoBehaviour {
     public bool isRiotman;
     public bool isAgent;
     BuildManager _buildManager;
-    EventManager _eventMananger;
+    EventManager _eventManager;
 
     // variables activas 
     Transform thisTransform;
@@ -25,7 +25,7 @@ public class Npcs : MonoBehaviour {
 
     void Awake() {
         _buildManager = GameObject.FindWithTag("GameController").GetComponent<BuildManager>();
-        _eventMananger = _buildManager.GetComponent<EventManager>();
+        _eventManager = _buildManager.GetComponent<EventManager>();
         _pathControl = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
 
         if (haveAnimation) {
@@ -89,7 +89,7 @@ public class Npcs : MonoBehaviour {
             }
             else {
                 if(isRiotman){
-                    _eventMananger.removeRiotman();
+                    _eventManager.removeRiotman();
                 }
                 if(isAgent){
                     _buildManager.IAAgentDone();

@@ -24,10 +24,10 @@ public class PersonsManager : MonoBehaviour {
 	{
 		_pathControl = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
 	
-		SendMessage("aleatoryCar");
+		SendMessage("aleatoryPerson");
 	}
 	
-	IEnumerator aleatoryCar()
+	IEnumerator aleatoryPerson()
 	{
 		yield return new WaitForSeconds(Random.Range(3,8));
 		
@@ -36,10 +36,10 @@ public class PersonsManager : MonoBehaviour {
 		Vector3 pos = _pathControl.getNodeGrid(way.startPosX, way.startPosY).transform.position;
 		pos.y = yStart;
 		
-		Transform tempT = Instantiate(persons[Random.Range(0,persons.Length)], pos, Quaternion.identity) as Transform;
+		Transform person = Instantiate(persons[Random.Range(0,persons.Length)], pos, Quaternion.identity) as Transform;
 		
-		tempT.GetComponent<Person>().settingTarget(way.endPosX, way.endPosY);
+		person.GetComponent<Person>().settingTarget(way.endPosX, way.endPosY);
 		
-		SendMessage("aleatoryCar");
+		SendMessage("aleatoryPerson");
 	}
 }

@@ -25,7 +25,7 @@ public class Vehicle : MonoBehaviour {
 	bool found;
 	int moveNextNode;
 	public float personVelocity = 0.6f;
-	BuildManager _buildMananger;
+	BuildManager _buildManager;
 	public bool isBus;
 	public Vector2 dropIn;
 	public Vector2 dropPeople;
@@ -36,7 +36,7 @@ public class Vehicle : MonoBehaviour {
 
 	void Awake(){
 		_pathControl = GameObject.FindWithTag("Pathfinding").GetComponent<PathfindingControl>();
-		_buildMananger = GameObject.FindWithTag("GameController").GetComponent<BuildManager>();
+		_buildManager = GameObject.FindWithTag("GameController").GetComponent<BuildManager>();
 		itemCloth.renderer.sharedMaterial = cloths[Random.Range(0, cloths.Length)];
 		thisTransform = transform;
 		posToDrop = _pathControl.getNodeGrid((int)dropIn.x,(int)dropIn.y).thisTransform.position;
@@ -45,7 +45,7 @@ public class Vehicle : MonoBehaviour {
 
 	void Start(){
 		if(isBus){
-			_buildMananger.GetComponent<AudioManager>().playFx(AudioManager.FxType.bus);
+			_buildManager.GetComponent<AudioManager>().playFx(AudioManager.FxType.bus);
 		}
 		getWayToTarget();
 	}
@@ -145,10 +145,10 @@ public class Vehicle : MonoBehaviour {
 		int enterCount = 0;
 		while(enterCount < ranPeople){
 			enterCount ++;
-			Person currClient = _buildMananger.getNextClientAvailable();
+			Person currClient = _buildManager.getNextClientAvailable();
 			if(currClient != null){
 				currClient.Initialize(posPeople);
-				currClient.setInterest(_buildMananger.getInteresting(), _buildMananger);
+				currClient.setInterest(_buildManager.getInteresting(), _buildManager);
 				yield return new WaitForSeconds(1);
 			}
 		}
