@@ -354,7 +354,7 @@ public class SaveManager : MonoBehaviour {
 							Vector3 pos = new Vector3(System.Convert.ToSingle(saveData.builds[i].position.x), System.Convert.ToSingle(saveData.builds[i].position.y), System.Convert.ToSingle(saveData.builds[i].position.z));
 								Build newBuild = Instantiate(tPrefab, pos, Quaternion.Euler(new Vector3(0f, System.Convert.ToSingle(saveData.builds[i].position.yRotation), 0f))) as Build;
 								// Status is cast straight to Build.BuildStatusType, and the same
-								// int picks the start-up calls in the switch below.
+								// value picks the start-up calls in the switch below.
 								newBuild.buildStatus = (Build.BuildStatusType)saveData.builds[i].status;
 								_buildManager.addBuildStarted(newBuild);
 								// Relinks the sidewalk cell both ways, build to cell and cell to
@@ -387,33 +387,34 @@ public class SaveManager : MonoBehaviour {
 									saveData.builds[i].thisMonthSales,
 									saveData.builds[i].totalSales
 								);
-								// Status 1 restarts construction, and 2, 3 and 4 start activities;
-								// 3 also calls the reform start and 4 the investigation start. Any
-								// other value starts nothing.
-								switch(saveData.builds[i].status)
+								// Preparing restarts construction, and ready, reforming and
+								// investigation start activities; reforming also calls the reform
+								// start and investigation the investigation start. Any other value
+								// starts nothing.
+								switch(newBuild.buildStatus)
 								{
-									case 1:
+									case Build.BuildStatusType.preparing:
 										newBuild.startConstruction(false);
 									break;
-									case 2:
+									case Build.BuildStatusType.ready:
 										newBuild.startActivities();
 									break;
-									case 3:
+									case Build.BuildStatusType.reforming:
 										newBuild.startActivities();
 										newBuild.callToReformInStart();
 									break;
-									case 4:
+									case Build.BuildStatusType.investigation:
 										newBuild.startActivities();
 										newBuild.startInvestigation();
 									break;
 								}
-								// Store and service builds are counted even with status 1, but
+								// Store and service builds are counted even while preparing, but
 								// their restock, collect and hide tasks resume only when status is
-								// not 1.
+								// not preparing.
 								if(newBuild.buildType == Build.BuildTypeStyle.store 
 								   || newBuild.buildType == Build.BuildTypeStyle.service){
 									storeCount++;
-									if(saveData.builds[i].status != 1){
+									if(saveData.builds[i].status != (int)Build.BuildStatusType.preparing){
 										if(saveData.builds[i].restocking == 1)
 										{
 											newBuild.callRestockStart();
